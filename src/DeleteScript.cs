@@ -52,8 +52,9 @@ public class DeleteScript : MonoBehaviour
         explosion.Play();
         // Kinematic stops it falling or being pushed while the burst effect plays.
         rb.isKinematic = true;
-        // These run after Pop enabled the detection collider, so the enlarged trigger never gets a
-        // physics step to destroy objects through OnTriggerStay.
+        // The object stays alive for 5 seconds so the explosion effect can finish before Destroy
+        // removes it; meanwhile the trigger that Pop enlarged destroys objects through OnTriggerStay.
+        yield return new WaitForSeconds(5);
         if (detectionCollider)
         {
             detectionCollider.enabled = false;
@@ -62,9 +63,6 @@ public class DeleteScript : MonoBehaviour
         {
             originalCollider.enabled = false;
         }
-        // The object stays alive for 5 seconds so the explosion effect can finish before Destroy
-        // removes it.
-        yield return new WaitForSeconds(5);
         Debug.Log("Popped");
         Destroy(gameObject);
     }
