@@ -3,11 +3,9 @@ using System;
 
 namespace UnityEngine;
 
-public struct Vector3
+public struct Vector3(float x, float y, float z)
 {
-    public float x, y, z;
-
-    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    public float x = x, y = y, z = z;
 
     public static Vector3 zero => new(0, 0, 0);
     public static Vector3 forward => new(0, 0, 1);
@@ -26,11 +24,9 @@ public struct Vector3
     public override string ToString() => FormattableString.Invariant($"({x:0.00}, {y:0.00}, {z:0.00})");
 }
 
-public struct Quaternion
+public struct Quaternion(float x, float y, float z, float w)
 {
-    public float x, y, z, w;
-
-    public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+    public float x = x, y = y, z = z, w = w;
 
     public static Quaternion identity => new(0, 0, 0, 1);
 

@@ -29,10 +29,7 @@ public static class Simulation
         Objects.Clear();
         Held.Clear();
         coroutines.Clear();
-        contacts.Clear();
         frame = 0;
-        Cursor.lockState = CursorLockMode.None;
-        Cursor.visible = true;
     }
 
     static void Frame()

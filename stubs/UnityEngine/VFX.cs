@@ -10,7 +10,6 @@ public class VisualEffect : Behaviour
 
     public void SetFloat(string name, float value) => values[name] = value;
     public void SetInt(string name, int value) => values[name] = value;
-    public float GetFloat(string name) => values.GetValueOrDefault(name);
     public int GetInt(string name) => (int)values.GetValueOrDefault(name);
     public void Play() => Debug.Log($"{gameObject.name} plays ({string.Join(", ", values.Select(v => $"{v.Key} {v.Value}"))})");
 }
