@@ -65,9 +65,11 @@ public static class Simulation
             if (body != null && !body.isKinematic && body.constraints != RigidbodyConstraints.FreezeAll)
                 body.transform.position += body.velocity * Time.deltaTime;
         var colliders = live.SelectMany(o => o.components).OfType<SphereCollider>().ToList();
-        foreach (var a in colliders)
-            foreach (var b in colliders.SkipWhile(c => c != a).Skip(1).Where(c => c.gameObject != a.gameObject))
+        for (int i = 0; i < colliders.Count; i++)
+            for (int j = i + 1; j < colliders.Count; j++)
             {
+                SphereCollider a = colliders[i], b = colliders[j];
+                if (a.gameObject == b.gameObject) continue;
                 var d = a.transform.position - b.transform.position;
                 bool touching = a.enabled && b.enabled && d.x * d.x + d.y * d.y + d.z * d.z <= (a.radius + b.radius) * (a.radius + b.radius);
                 if (a.isTrigger || b.isTrigger)
