@@ -113,7 +113,7 @@ public static class Program
     // An effect on an object of its own, as a child object would hold it.
     static VisualEffect Effect(string name) => new GameObject(name).AddComponent<VisualEffect>();
 
-    // Sets a private serialized field by name, as Unity's scene loader does; public ones are set directly.
+    // Sets a private serialized field, as the scene loader does.
     static void Set(object script, string field, object value) =>
         script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
 }

@@ -97,9 +97,7 @@ public class PressuredExplosionScript : MonoBehaviour
             // Pulls toward the centre with an impulse of 2 on every physics step the object stays
             // inside, so force grows with time spent in range, not with distance.
             Vector3 direction = Vector3.Normalize(transform.position - other.transform.position);
-            // Uses GetComponent on the collider's own object, which must carry the Rigidbody
-            // itself and not only a parent.
-            other.gameObject.GetComponent<Rigidbody>().AddForce(direction * 2, ForceMode.Impulse);
+            other.attachedRigidbody.AddForce(direction * 2, ForceMode.Impulse);
         }
         
     }

@@ -113,7 +113,7 @@ public class VortexScript : MonoBehaviour
             // The pull is toward the centre, so Player-tagged objects are skipped and bodies
             // inside receive an impulse of 2 each physics step.
             Vector3 direction = Vector3.Normalize(transform.position - other.transform.position);
-            other.gameObject.GetComponent<Rigidbody>().AddForce(direction * 2, ForceMode.Impulse);
+            other.attachedRigidbody.AddForce(direction * 2, ForceMode.Impulse);
         }
         
     }

@@ -47,6 +47,17 @@ public class JobTests
         Assert.Contains("Popped", Printed);
     }
 
+    // A child's collider whose parent holds the body, both in play.
+    static Rigidbody BodyOfChildCollider(Vector3 position)
+    {
+        var child = new GameObject("Child").AddComponent<SphereCollider>();
+        child.transform.position = position;
+        child.transform.parent = new GameObject("Body").transform;
+        var body = child.transform.parent.gameObject.AddComponent<Rigidbody>();
+        Play(child, body);
+        return body;
+    }
+
     [Fact]
     public void PlayerWalksRunsCrouchesJumpsAndLooks()
     {
@@ -88,12 +99,14 @@ public class JobTests
         var fixedCube = new GameObject("Fixed").AddComponent<SphereCollider>();
         fixedCube.transform.position = new Vector3(0, 2, 2);
         Play(vortex, pulled.transform, player.transform, fixedCube);
+        var body = BodyOfChildCollider(new Vector3(0, 2, -2));
         At(0.98);
         Assert.InRange(vortex.transform.position.y, 1.9, 1.99);
         PopsAtOneSecond(vortex, "Vortex swirl");
         Assert.Contains("(SpawnRate 32, BubbleSize 3, lastduratio 4)", Printed);
         Assert.True(pulled.GetComponent<Rigidbody>().velocity.x < 0 && pulled.transform.position.x < 2);
         Assert.Equal(Vector3.zero, player.GetComponent<Rigidbody>().velocity);
+        Assert.True(body.velocity.z > 0);
         At(3.58);
         Assert.Equal(32, vortex.sukk.GetInt("SpawnRate"));
         At(3.6);
@@ -107,8 +120,9 @@ public class JobTests
         var bubble = Program.PressuredExplosion("Pressured", new Vector3(0, 2, 0), 1, 1);
         var pulled = Program.Cube("Pulled", new Vector3(0, 2, 2));
         Play(bubble, pulled.transform);
+        var body = BodyOfChildCollider(new Vector3(0, 2, -2));
         PopsAtOneSecond(bubble, "Pressured blow");
-        Assert.True(pulled.transform.position.z < 2);
+        Assert.True(pulled.transform.position.z < 2 && body.velocity.z > 0);
         GoesAt(4, bubble);
     }
 

@@ -14,7 +14,6 @@ public static class Time
     public static float deltaTime => 0.02f;
 }
 
-// Reads the values that the host holds down by name.
 public static class Input
 {
     public static float GetAxis(string axisName) => Simulation.Held.GetValueOrDefault(axisName);

@@ -86,7 +86,8 @@ public class Transform : Component
 {
     public Vector3 position;
     public Quaternion rotation = Quaternion.identity;
-    // No parents here, so the local rotation is the rotation.
+    // Parents carry no pose here, so the local rotation is the rotation.
+    public Transform parent;
     public Quaternion localRotation { get => rotation; set => rotation = value; }
     public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 }
@@ -166,7 +167,9 @@ public class Rigidbody : Component
 public class Collider : Component
 {
     public bool isTrigger;
-    public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
+    // On the collider's object or its nearest parent with one.
+    public Rigidbody attachedRigidbody => BodyOf(transform);
+    static Rigidbody BodyOf(Transform t) => t == null ? null : t.GetComponent<Rigidbody>() ?? BodyOf(t.parent);
 }
 
 public class SphereCollider : Collider
