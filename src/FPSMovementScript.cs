@@ -22,9 +22,12 @@ public class FPSMovementScript : MonoBehaviour
 
     private bool canMove = true;
     private CharacterController characterController;
+    private float configuredWalkSpeed, configuredRunSpeed;
     private void Start()
     {
         characterController = GetComponent<CharacterController>();
+        configuredWalkSpeed = walkSpeed;
+        configuredRunSpeed = runSpeed;
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;
     }
@@ -64,16 +67,16 @@ public class FPSMovementScript : MonoBehaviour
         if (Input.GetKey(KeyCode.R) && canMove)
         {
             characterController.height = crouchHeight;
-            // Crouching overwrites the public speeds, and releasing R resets them to 6 and 12, so
-            // Inspector values for walkSpeed and runSpeed are replaced the first frame.
+            // Crouching overwrites the public speeds, and releasing R restores the walkSpeed and
+            // runSpeed that were set when the player started.
             walkSpeed = crouchSpeed;
             runSpeed = crouchSpeed;
         }
         else
         {
             characterController.height = defaultHeight;
-            walkSpeed = 6f;
-            runSpeed = 12f;
+            walkSpeed = configuredWalkSpeed;
+            runSpeed = configuredRunSpeed;
         }
 
         characterController.Move(moveDirection * Time.deltaTime);
