@@ -110,8 +110,8 @@ public class VortexScript : MonoBehaviour
     {
         if (other.attachedRigidbody && other.gameObject.tag != "Player")
         {
-            // The pull is toward the centre, so Player-tagged objects are skipped and bodies
-            // inside receive an impulse of 2 each physics step.
+            // Bodies inside, except Player-tagged ones, get an impulse of 2 toward the centre each
+            // physics step.
             Vector3 direction = Vector3.Normalize(transform.position - other.transform.position);
             other.attachedRigidbody.AddForce(direction * 2, ForceMode.Impulse);
         }
