@@ -21,8 +21,8 @@ public static class Program
             Simulation.Run(1);
             Console.WriteLine($"after {second} s:");
             Simulation.Objects.ForEach(o => Console.WriteLine($"  {o.name} at {o.transform.position}"));
-            var body = player.transform.rotation;
-            Console.WriteLine($"  the player looks along {body * Vector3.forward}, its camera along {body * player.playerCamera.transform.localRotation * Vector3.forward}");
+            var bodyRotation = player.transform.rotation;
+            Console.WriteLine($"  the player looks along {bodyRotation * Vector3.forward}, its camera along {bodyRotation * player.playerCamera.transform.localRotation * Vector3.forward}");
         }
     }
 
